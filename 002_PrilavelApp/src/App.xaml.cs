@@ -20,13 +20,13 @@ public partial class App : System.Windows.Application
     /// <summary>Maliyetle ilgili alanlar (ücret/birim fiyat) bu kullanıcıya kapalı mı?</summary>
     public static bool SaltGoruntu => CurrentUser?.SaltGoruntu ?? false;
 
-    /// <summary>Çelik prim gün sayısını görür (yonetici/muhasebe veya salt-görüntüle)?</summary>
+    /// <summary>Çelik prim gün sayısını görür (admin/merkez ofis veya yönetim)?</summary>
     public static bool PrimGunGorur
-        => CurrentUser is { Rol: Rol.Yonetici or Rol.Muhasebe or Rol.SaltGoruntule };
+        => CurrentUser is { Rol: Rol.Admin or Rol.MerkezOfis or Rol.Yonetim };
 
-    /// <summary>Çelik prim gün sayısını değiştirebilir mi (yönetici/muhasebe, salt-görüntüle değil)?</summary>
+    /// <summary>Çelik prim gün sayısını değiştirebilir mi (admin/merkez ofis, salt görüntü değil)?</summary>
     public static bool PrimGunGirer
-        => CurrentUser is { } k && !k.SaltGoruntu && (k.Rol == Rol.Yonetici || k.Rol == Rol.Muhasebe);
+        => CurrentUser is { } k && !k.SaltGoruntu && (k.Rol == Rol.Admin || k.Rol == Rol.MerkezOfis);
 
     /// <summary>Aktif şantiyenin kimliği.</summary>
     public static int AktifSantiyeId { get; set; }
@@ -66,7 +66,7 @@ public partial class App : System.Windows.Application
         Data = sql;
         // İlk çalıştırma: açık/yerel modda varsayılan yönetici.
         if (sql.GetKullanicilar().Count == 0)
-            sql.AddKullanici(new Kullanici { KullaniciAdi = "admin", Sifre = "admin", Rol = Rol.Yonetici, AcikEkranlar = "" });
+            sql.AddKullanici(new Kullanici { KullaniciAdi = "admin", Sifre = "admin", Rol = Rol.Admin, AcikEkranlar = "" });
         AktifSantiyeId = sql.GetAktifSantiye()?.Id ?? 0;
         AktifSantiyeAd = sql.GetAktifSantiye()?.Ad ?? "";
         GirisAkisi();
@@ -125,13 +125,13 @@ public partial class App : System.Windows.Application
     /// <summary>Giriş yapan kullanıcı bu ekranı açabilir mi?</summary>
     public static bool Yetkili(string ekran)
     {
-        if (CurrentUser is not { } k || k.Rol == Rol.Yonetici) return true;
+        if (CurrentUser is not { } k || k.Rol == Rol.Admin) return true;
         var el = k.AcikEkranlar.Split(',', StringSplitOptions.RemoveEmptyEntries).ToHashSet();
         if (el.Count > 0) return el.Contains(ekran); // yönetici özel izin atadıysa o kullanılır
         return k.Rol switch
         {
-            Rol.Muhasebe => ekran != "Kullanıcılar",
-            Rol.SaltGoruntule => ekran != "Kullanıcılar",
+            Rol.MerkezOfis => ekran != "Kullanıcılar",
+            Rol.Yonetim => ekran != "Kullanıcılar",
             _ => !Views.KullanicilarView.ParaEkranlari.Contains(ekran) && ekran != "Kullanıcılar",
         };
     }

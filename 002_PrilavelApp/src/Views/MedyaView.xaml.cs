@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Prilavel.App.Services;
 using Prilavel.Core;
 
 namespace Prilavel.App.Views;

@@ -175,8 +175,8 @@ public partial class PuantajView : UserControl
             // own copy. Without it, every handler would see the value left after the loop ends,
             // _gunSayisi + 1.
             int gun = g;
-            // A day with no record shows as BosYok.
-            var d = _durum.TryGetValue((p.Id, gun), out var pd) ? pd : PuantajDurum.BosYok;
+            // A day with no record shows as Yok.
+            var d = _durum.TryGetValue((p.Id, gun), out var pd) ? pd : PuantajDurum.Yok;
             // Tag holds the cell's current state. The click handler and Topla read it from here,
             // not from _durum.
             var btn = new Button
@@ -196,17 +196,17 @@ public partial class PuantajView : UserControl
             btn.Click += (_, _) =>
             {
                 var cur = (PuantajDurum)btn.Tag;
-                // Cycles BosYok → Tam → Yarim → BosYok. Any other state goes to BosYok.
+                // Cycles Yok → Tam → Yarim → Yok. Any other state goes to Yok.
                 var n = cur == PuantajDurum.Tam ? PuantajDurum.Yarim
-                    : cur == PuantajDurum.BosYok ? PuantajDurum.Tam
-                    : PuantajDurum.BosYok;
+                    : cur == PuantajDurum.Yok ? PuantajDurum.Tam
+                    : PuantajDurum.Yok;
                 btn.Tag = n;
                 btn.Content = Harf(n);
                 btn.Foreground = Renk(n);
                 // Each click is saved at once. The tooltip below shows the local user and time,
                 // not the stored GirenMetin, until the next rebuild.
                 App.Data.SetPuantaj(p.Id, new DateOnly(App.Yil, App.Ay, gun), n);
-                btn.ToolTip = n != PuantajDurum.BosYok ? $"{App.CurrentUser?.KullaniciAdi} · {DateTime.Now:dd.MM HH:mm}" : null;
+                btn.ToolTip = n != PuantajDurum.Yok ? $"{App.CurrentUser?.KullaniciAdi} · {DateTime.Now:dd.MM HH:mm}" : null;
                 Topla(cells, tam, yarim, toplam);
             };
             cells.Add(btn);
