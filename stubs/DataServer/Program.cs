@@ -19,6 +19,7 @@ public static class Sunucu
     public static WebApplication Olustur(string[] args)
     {
         var dbYol = args.FirstOrDefault(a => !a.StartsWith("--") && !a.Contains("://")) ?? "data.db";
+        args = args.Where(a => a != dbYol).ToArray(); // "/yol" komut satırı ayarı sanılmasın
         var store = new SqliteDataStore(dbYol);
         store.Initialize();
         if (store.GetKullanicilar().Count == 0)
