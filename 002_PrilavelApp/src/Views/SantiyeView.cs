@@ -79,6 +79,7 @@ public partial class SantiyeView : UserControl
             if (ilk)
             {
                 App.Data.SetAktif(yeni);
+                App.AktifSantiyeAyarla();
             }
         }
         else
