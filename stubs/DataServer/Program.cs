@@ -58,15 +58,14 @@ public static class Sunucu
                 lock (Kilit)
                 {
                     SqliteDataStore.GirenAd = kullanici;
-                    sonuc = m.Invoke(store, prm);
+                    sonuc = m.Invoke(store, BindingFlags.DoNotWrapExceptions, null, prm, null);
                 }
                 return m.ReturnType == typeof(void) ? Results.Ok()
                     : Results.Text(JsonSerializer.Serialize(sonuc, m.ReturnType, Opt), "application/json");
             }
             catch (Exception ex)
             {
-                var hata = ex is TargetInvocationException { InnerException: { } ic } ? ic : ex;
-                return Results.Text(hata.Message, statusCode: 500);
+                return Results.Text(ex.Message, statusCode: 500);
             }
         });
         return app;

@@ -18,7 +18,7 @@ namespace QuestPDF
 
 namespace QuestPDF.Infrastructure
 {
-    public enum LicenseType { Community, Professional, Enterprise }
+    public enum LicenseType { Community }
 
     /// <summary>Bir öğenin yerleşeceği yuva.</summary>
     public interface IContainer { }
@@ -76,7 +76,8 @@ namespace QuestPDF.Infrastructure
     {
         public Kap Ic;
         public float L, T, R, B, EnAz;
-        public string? Zemin, KenarRenk = "#000000";
+        public string? Zemin;
+        public string KenarRenk = "#000000";
         public float KenarAlt;
         public Func<TextStyle, TextStyle>? Bicim;
         public int Yatay = -1; // -1 yok, 0 sol, 1 orta, 2 sağ
@@ -105,7 +106,7 @@ namespace QuestPDF.Infrastructure
                 float ch = Dikey ? C.Yukseklik(io, cw) : ih;
                 C.Ciz(io, cx, y + T + (Dikey ? (ih - ch) / 2 : 0), cw, ch);
             }
-            if (KenarAlt > 0) o.G.DrawLine(new XPen(Rgb(KenarRenk!), KenarAlt), x, y + h, x + w, y + h);
+            if (KenarAlt > 0) o.G.DrawLine(new XPen(Rgb(KenarRenk), KenarAlt), x, y + h, x + w, y + h);
         }
 
         public override (Eleman? Bu, Eleman? Kalan) Bol(Ortam o, float w, float h, bool zorla)
@@ -290,26 +291,25 @@ namespace QuestPDF.Infrastructure
             var satirlar = new List<SatirD>();
             var cur = new List<Kelime>();
             float x = 0, lh = 0;
-            void Bitir(XFont? f)
+            void Bitir()
             {
                 float gen = cur.Count == 0 ? 0 : cur.Max(k => k.X + (float)o.G.MeasureString(k.Metin.TrimEnd(), k.Font).Width);
-                satirlar.Add(new SatirD(cur, gen, lh > 0 ? lh : (float)(f?.GetHeight() ?? 0)));
+                satirlar.Add(new SatirD(cur, gen, lh));
                 cur = new(); x = 0; lh = 0;
             }
-            XFont? son = null;
             foreach (var (metin, tur, stiller) in Parcalar)
             {
                 var s = stiller.Aggregate(o.Stil, (a, f) => f(a));
-                var font = son = Font(s);
+                var font = Font(s);
                 var m = tur == 1 ? o.Sayfa.ToString() : tur == 2 ? o.Toplam.ToString() : metin;
                 var satirParcalari = m.Replace("\r", "").Split('\n');
                 for (int p = 0; p < satirParcalari.Length; p++)
                 {
-                    if (p > 0) Bitir(font);
+                    if (p > 0) Bitir();
                     foreach (var kelime in System.Text.RegularExpressions.Regex.Matches(satirParcalari[p], @"\S*\s*").Select(k => k.Value).Where(k => k.Length > 0))
                     {
                         float kg = (float)o.G.MeasureString(kelime.TrimEnd(), font).Width;
-                        if (cur.Count > 0 && x + kg > w + 0.01f) Bitir(font);
+                        if (cur.Count > 0 && x + kg > w + 0.01f) Bitir();
                         cur.Add(new Kelime(kelime, font, s.Renk, x));
                         x += (float)o.G.MeasureString(kelime, font).Width;
                         lh = Math.Max(lh, (float)font.GetHeight());
@@ -317,7 +317,7 @@ namespace QuestPDF.Infrastructure
                     lh = Math.Max(lh, (float)font.GetHeight());
                 }
             }
-            if (cur.Count > 0 || satirlar.Count == 0) Bitir(son);
+            if (cur.Count > 0 || satirlar.Count == 0) Bitir();
             return satirlar;
         }
 
