@@ -10,6 +10,8 @@ public partial class App : System.Windows.Application
     /// <summary>Varsayılan sunucu adresi.</summary>
     public const string VarsayilanSunucu = "http://203.0.113.10:5000";
     public static IDataStore Data { get; set; } = null!;
+    /// <summary>Açılışta açılan yerel veritabanı (yerel girişte yeniden kullanılır).</summary>
+    public static SqliteDataStore Yerel { get; private set; } = null!;
     public static string AktifSantiyeAd { get; set; } = "";
     public static int Yil { get; set; } = DateTime.Now.Year;
     public static int Ay { get; set; } = DateTime.Now.Month;
@@ -39,7 +41,7 @@ public partial class App : System.Windows.Application
     /// <summary>Uygulama ayarı: (sunucu mod mu, sunucu adresi).</summary>
     public static (bool Sunucu, string Url) AyarOku()
     {
-        if (!File.Exists(SettingsFile)) return (false, "");
+        if (!File.Exists(SettingsFile)) return (true, VarsayilanSunucu);
         var s = File.ReadAllLines(SettingsFile);
         return (s.Length > 0 && s[0] == "sunucu", s.Length > 1 ? s[1] : "");
     }
@@ -63,7 +65,7 @@ public partial class App : System.Windows.Application
         // Önce yerel veritabanı — giriş ekranı kullanıcıları buradan bulur.
         var sql = new SqliteDataStore(Path.Combine(Dir, "data.db"));
         sql.Initialize();
-        Data = sql;
+        Data = Yerel = sql;
         // İlk çalıştırma: açık/yerel modda varsayılan yönetici.
         if (sql.GetKullanicilar().Count == 0)
             sql.AddKullanici(new Kullanici { KullaniciAdi = "admin", Sifre = "admin", Rol = Rol.Admin, AcikEkranlar = "" });

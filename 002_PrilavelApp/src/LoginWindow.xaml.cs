@@ -16,8 +16,6 @@ public partial class LoginWindow : System.Windows.Window
         // sunucu modu ayarını doldur (kayıtlı ayar yoksa varsayılan sunucu)
         var (mod, url) = App.AyarOku();
         if (mod) { RbSunucu.IsChecked = true; TUrl.Text = url; }
-        else
-        { RbSunucu.IsChecked = true; TUrl.Text = "http://203.0.113.10:5000"; }
     }
 
     private void Mod_Changed(object sender, System.Windows.RoutedEventArgs e)
@@ -54,11 +52,13 @@ public partial class LoginWindow : System.Windows.Window
             }
             else
             {
-                var u = App.Data.GetKullanicilar()
+                var u = App.Yerel.GetKullanicilar()
                     .FirstOrDefault(k => string.Equals(k.KullaniciAdi, ad,
                         System.StringComparison.OrdinalIgnoreCase) && k.Sifre == sifre);
                 if (u is null) { HataGoster("Kullanıcı adı veya şifre hatalı."); return; }
+                App.Data = App.Yerel;
                 App.CurrentUser = u;
+                App.AktifSantiyeAyarla();
                 Prilavel.Core.SqliteDataStore.GirenAd = u.KullaniciAdi;
                 App.AyarYaz(false, "");
             }
