@@ -58,9 +58,11 @@ namespace QuestPDF.Infrastructure
     {
         public abstract float Yukseklik(Ortam o, float w);
         public virtual float Genislik(Ortam o, float w) => w;
+        /// <summary>İçinde (ne kadar derinde olursa olsun) sayfa sonu var mı?</summary>
+        public virtual bool Kesme => false;
         public abstract void Ciz(Ortam o, float x, float y, float w, float h);
 
-        /// <summary>h yüksekliğe sığan parça ve kalan; zorla ise sığmasa da bir parça verilir.</summary>
+        /// <summary>h yüksekliğe sığan parça ve kalan; zorla (sayfada henüz bir şey yok) ise sığmasa da bir parça verilir.</summary>
         public virtual (Eleman? Bu, Eleman? Kalan) Bol(Ortam o, float w, float h, bool zorla)
             => zorla || Yukseklik(o, w) <= h ? (this, null) : (null, this);
 
@@ -94,6 +96,7 @@ namespace QuestPDF.Infrastructure
             return Math.Max(EnAz, T + B + (C?.Yukseklik(io, CocukG(io, iw)) ?? 0));
         }
         public override float Genislik(Ortam o, float w) => L + R + (C?.Genislik(IcO(o), w - L - R) ?? 0);
+        public override bool Kesme => C?.Kesme ?? false;
 
         public override void Ciz(Ortam o, float x, float y, float w, float h)
         {
@@ -111,7 +114,7 @@ namespace QuestPDF.Infrastructure
 
         public override (Eleman? Bu, Eleman? Kalan) Bol(Ortam o, float w, float h, bool zorla)
         {
-            if (C is null || Yukseklik(o, w) <= h) return base.Bol(o, w, h, zorla);
+            if (C is null || !Kesme && Yukseklik(o, w) <= h) return base.Bol(o, w, h, zorla);
             var io = IcO(o);
             var (a, b) = C.Bol(io, CocukG(io, w - L - R), h - T - B, zorla);
             return (a is null ? null : Kopya(a), b is null ? null : Kopya(b));
@@ -127,6 +130,7 @@ namespace QuestPDF.Infrastructure
 
     internal sealed class SayfaSonu : Eleman
     {
+        public override bool Kesme => true;
         public override float Yukseklik(Ortam o, float w) => 0;
         public override void Ciz(Ortam o, float x, float y, float w, float h) { }
     }
@@ -138,6 +142,7 @@ namespace QuestPDF.Infrastructure
 
         public override float Yukseklik(Ortam o, float w) => Ogeler.Sum(k => k.Cocuk?.Yukseklik(o, w) ?? 0);
         public override float Genislik(Ortam o, float w) => Ogeler.Select(k => k.Cocuk?.Genislik(o, w) ?? 0).DefaultIfEmpty(0).Max();
+        public override bool Kesme => Ogeler.Any(k => k.Cocuk?.Kesme == true);
 
         public override void Ciz(Ortam o, float x, float y, float w, float h)
         {
@@ -158,18 +163,19 @@ namespace QuestPDF.Infrastructure
                 if (e is null) continue;
                 if (e is SayfaSonu)
                 {
-                    if (bu.Count == 0) continue; // sayfa başındaki kesme boş sayfa açmaz
-                    return (new Sutun(bu), new Sutun(Ogeler.Skip(i + 1).ToList()));
+                    if (zorla && bu.Count == 0) continue; // sayfa başındaki kesme boş sayfa açmaz
+                    return (bu.Count > 0 ? new Sutun(bu) : null, new Sutun(Ogeler.Skip(i + 1).ToList()));
                 }
                 float eh = e.Yukseklik(o, w);
-                if (eh <= h) { bu.Add(Ogeler[i]); h -= eh; continue; }
+                if (!e.Kesme && eh <= h) { bu.Add(Ogeler[i]); h -= eh; continue; }
                 var (a, b) = e.Bol(o, w, h, zorla && bu.Count == 0);
                 if (a is not null) bu.Add(new Kap(null, a));
+                if (b is null) { h -= a!.Yukseklik(o, w); continue; } // kesmesi sayfa başında kaldı, hepsi sığdı
                 var kalan = Ogeler.Skip(i + 1).ToList();
-                if (b is not null) kalan.Insert(0, new Kap(null, b));
-                return (bu.Count > 0 ? new Sutun(bu) : null, kalan.Count > 0 ? new Sutun(kalan) : null);
+                kalan.Insert(0, new Kap(null, b));
+                return (bu.Count > 0 ? new Sutun(bu) : null, new Sutun(kalan));
             }
-            return (this, null);
+            return (new Sutun(bu), null);
         }
     }
 
