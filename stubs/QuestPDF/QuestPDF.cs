@@ -170,7 +170,7 @@ namespace QuestPDF.Infrastructure
                 if (!e.Kesme && eh <= h) { bu.Add(Ogeler[i]); h -= eh; continue; }
                 var (a, b) = e.Bol(o, w, h, zorla && bu.Count == 0);
                 if (a is not null) bu.Add(new Kap(null, a));
-                if (b is null) { h -= a!.Yukseklik(o, w); continue; } // kesmesi sayfa başında kaldı, hepsi sığdı
+                if (b is null) { h -= a!.Yukseklik(o, w); continue; } // öğenin hepsi bu sayfaya kondu
                 var kalan = Ogeler.Skip(i + 1).ToList();
                 kalan.Insert(0, new Kap(null, b));
                 return (bu.Count > 0 ? new Sutun(bu) : null, new Sutun(kalan));
