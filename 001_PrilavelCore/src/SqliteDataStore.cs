@@ -71,6 +71,8 @@ CREATE TABLE IF NOT EXISTS Kullanici(
             try { c.Execute($"ALTER TABLE {t} ADD COLUMN GirenKullanici TEXT DEFAULT '';"); } catch { }
             try { c.Execute($"ALTER TABLE {t} ADD COLUMN GirenTarih TEXT DEFAULT '';"); } catch { }
         }
+        // düz metin kalmış şifreler özetlenir
+        foreach (var k in GetKullanicilar().Where(k => !k.Sifre.StartsWith(Kullanici.OzetOnEk))) UpdateKullanici(k);
     }
 
     // === Santiye ===
@@ -435,11 +437,11 @@ WHERE k.SantiyeId=$s AND a.Tarih LIKE $d ORDER BY a.Tarih DESC", ("$s", santiyeI
     }
     public int AddKullanici(Kullanici k)
     {
-        using var c = Open(); return c.Insert("INSERT INTO Kullanici(KullaniciAdi,Sifre,Rol,AcikEkranlar,SaltGoruntu) VALUES($u,$s,$r,$e,$g); SELECT last_insert_rowid();", ("$u", k.KullaniciAdi), ("$s", k.Sifre), ("$r", (int)k.Rol), ("$e", k.AcikEkranlar), ("$g", k.SaltGoruntu ? 1 : 0));
+        using var c = Open(); return c.Insert("INSERT INTO Kullanici(KullaniciAdi,Sifre,Rol,AcikEkranlar,SaltGoruntu) VALUES($u,$s,$r,$e,$g); SELECT last_insert_rowid();", ("$u", k.KullaniciAdi), ("$s", Kullanici.SifreOzet(k.Sifre)), ("$r", (int)k.Rol), ("$e", k.AcikEkranlar), ("$g", k.SaltGoruntu ? 1 : 0));
     }
     public void UpdateKullanici(Kullanici k)
     {
-        using var c = Open(); c.NonQuery("UPDATE Kullanici SET KullaniciAdi=$u,Sifre=$s,Rol=$r,AcikEkranlar=$e,SaltGoruntu=$g WHERE Id=$id", ("$u", k.KullaniciAdi), ("$s", k.Sifre), ("$r", (int)k.Rol), ("$e", k.AcikEkranlar), ("$g", k.SaltGoruntu ? 1 : 0), ("$id", k.Id));
+        using var c = Open(); c.NonQuery("UPDATE Kullanici SET KullaniciAdi=$u,Sifre=$s,Rol=$r,AcikEkranlar=$e,SaltGoruntu=$g WHERE Id=$id", ("$u", k.KullaniciAdi), ("$s", Kullanici.SifreOzet(k.Sifre)), ("$r", (int)k.Rol), ("$e", k.AcikEkranlar), ("$g", k.SaltGoruntu ? 1 : 0), ("$id", k.Id));
     }
     public void DeleteKullanici(int id)
     {

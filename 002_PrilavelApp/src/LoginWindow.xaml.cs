@@ -54,7 +54,7 @@ public partial class LoginWindow : System.Windows.Window
             {
                 var u = App.Yerel.GetKullanicilar()
                     .FirstOrDefault(k => string.Equals(k.KullaniciAdi, ad,
-                        System.StringComparison.OrdinalIgnoreCase) && k.Sifre == sifre);
+                        System.StringComparison.OrdinalIgnoreCase) && k.SifreDogru(sifre));
                 if (u is null) { HataGoster("Kullanıcı adı veya şifre hatalı."); return; }
                 App.Data = App.Yerel;
                 App.CurrentUser = u;

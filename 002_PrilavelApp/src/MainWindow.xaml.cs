@@ -38,6 +38,7 @@ public partial class MainWindow : System.Windows.Window
             { Interval = System.TimeSpan.FromSeconds(10) };
             _yenileZamanlayici.Tick += (_, _) => OtomatikYenile();
             _yenileZamanlayici.Start();
+            Closed += (_, _) => _yenileZamanlayici.Stop();
         }
     }
 

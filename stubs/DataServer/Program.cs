@@ -34,7 +34,7 @@ public static class Sunucu
             string ad = doc.RootElement.GetProperty("user").GetString() ?? "";
             string sifre = doc.RootElement.GetProperty("pass").GetString() ?? "";
             var u = store.GetKullanicilar().FirstOrDefault(k =>
-                string.Equals(k.KullaniciAdi, ad, StringComparison.OrdinalIgnoreCase) && k.Sifre == sifre);
+                string.Equals(k.KullaniciAdi, ad, StringComparison.OrdinalIgnoreCase) && k.SifreDogru(sifre));
             if (u is null) return Results.Unauthorized();
             var token = Guid.NewGuid().ToString("N");
             oturumlar[token] = u.KullaniciAdi;

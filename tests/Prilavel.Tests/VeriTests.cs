@@ -242,9 +242,17 @@ public class VeriTests
         int u = s.AddKullanici(new Kullanici { KullaniciAdi = "ali", Sifre = "1", Rol = Rol.TeknikOfis, AcikEkranlar = "Panel,Puantaj" });
         s.UpdateKullanici(new Kullanici { Id = u, KullaniciAdi = "ali", Sifre = "2", Rol = Rol.MerkezOfis, AcikEkranlar = "Panel", SaltGoruntu = true });
         var k = s.GetKullanicilar().Single();
-        Assert.Equal(("2", Rol.MerkezOfis, "Panel", true), (k.Sifre, k.Rol, k.AcikEkranlar, k.SaltGoruntu));
+        Assert.Equal((Rol.MerkezOfis, "Panel", true), (k.Rol, k.AcikEkranlar, k.SaltGoruntu));
+        // şifre düz metin değil tuzlu özet olarak saklanır; özeti geri yazmak onu değiştirmez
+        s.UpdateKullanici(k);
+        Assert.Equal((false, true, false), (k.Sifre == "2", s.GetKullanicilar().Single().SifreDogru("2"), k.SifreDogru("1")));
         s.DeleteKullanici(u);
         Assert.Empty(s.GetKullanicilar());
+        // eski veritabanında düz metin kalmış şifre açılışta özetlenir
+        Say("INSERT INTO Kullanici(KullaniciAdi,Sifre,Rol,AcikEkranlar) VALUES('eski','gizli',0,''); SELECT changes();");
+        s.Initialize();
+        var e = s.GetKullanicilar().Single();
+        Assert.Equal((false, true), (e.Sifre == "gizli", e.SifreDogru("gizli")));
     }
 
     /// <summary>İki kalfa, bir kalem; Mart'ta imalat, ek iş ve avans.</summary>

@@ -73,7 +73,9 @@ public partial class IsKalemleriView : UserControl
         var dlg = new Microsoft.Win32.OpenFileDialog { Filter = "Excel Dosyası|*.xlsx;*.xlsm|Tüm Dosyalar|*.*" };
         if (dlg.ShowDialog() != true) return;
 
-        int mevcut = App.Data.GetIsKalemleri(App.AktifSantiyeId).Count;
+        var eski = App.Data.GetIsKalemleri(App.AktifSantiyeId);
+        int mevcut = eski.Count;
+        bool sil = false;
         if (mevcut > 0)
         {
             var cevap = MessageBox.Show(
@@ -83,14 +85,15 @@ public partial class IsKalemleriView : UserControl
                 "İPTAL: Vazgeç",
                 "İçe Aktarma", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
             if (cevap == MessageBoxResult.Cancel) return;
-            // Yes deletes every item first. No appends, so the same item can end up in the list
-            // twice.
-            if (cevap == MessageBoxResult.Yes) App.Data.DeleteTumIsKalemleri(App.AktifSantiyeId);
+            // Yes deletes the old items once the file has added new ones. No appends, so the same
+            // item can end up in the list twice.
+            sil = cevap == MessageBoxResult.Yes;
         }
 
         try
         {
             int n = KesifImport.Aktar(dlg.FileName, App.AktifSantiyeId);
+            if (sil && n > 0) foreach (var k in eski) App.Data.DeleteIsKalemi(k.Id);
             Load();
             // A count of 0 means no row of the sheet matched.
             MessageBox.Show(n > 0 ? $"{n} iş kalemi içe aktarıldı." : "Uygun poz bulunamadı. Keşif sayfası/başlıkları beklenen formatta olmayabilir.");

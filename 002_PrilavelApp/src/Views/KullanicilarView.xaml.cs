@@ -17,6 +17,8 @@ public partial class KullanicilarView : UserControl
     public static readonly HashSet<string> ParaEkranlari = new() { "Hak Ediş", "Teminat", "Avans", "İşveren Geliri" };
 
     private int _id;
+    /// <summary>Düzenlenen kullanıcının kayıtlı şifre özeti (şifre alanı boş bırakılırsa korunur).</summary>
+    private string _sifre = "";
     private readonly Dictionary<string, CheckBox> _cb = new();
 
     public KullanicilarView()
@@ -66,19 +68,20 @@ public partial class KullanicilarView : UserControl
         _id = k.Id;
         FormBaslik.Text = "Kullanıcı Düzenle";
         TAd.Text = k.KullaniciAdi;
-        TSifre.Text = k.Sifre;
+        TSifre.Password = ""; _sifre = k.Sifre;
         CRol.SelectedIndex = (int)k.Rol;
         CVeri.IsChecked = !k.SaltGoruntu;
         var secili = k.AcikEkranlar.Split(',', System.StringSplitOptions.RemoveEmptyEntries).ToHashSet();
         if (secili.Count > 0)
             foreach (var ad in Ekranlar) _cb[ad].IsChecked = secili.Contains(ad);
+        else PresetUygula();
     }
 
     private void Yeni_Click(object sender, RoutedEventArgs e)
     {
         _id = 0;
         FormBaslik.Text = "Yeni Kullanıcı";
-        TAd.Text = TSifre.Text = "";
+        TAd.Text = TSifre.Password = "";
         CRol.SelectedIndex = 0;
         CVeri.IsChecked = true;
         PresetUygula();
@@ -93,7 +96,7 @@ public partial class KullanicilarView : UserControl
         {
             Id = _id,
             KullaniciAdi = TAd.Text.Trim(),
-            Sifre = TSifre.Text,
+            Sifre = _id != 0 && TSifre.Password.Length == 0 ? _sifre : TSifre.Password,
             Rol = (Rol)CRol.SelectedIndex,
             AcikEkranlar = string.Join(",", sec),
             SaltGoruntu = CVeri.IsChecked != true
