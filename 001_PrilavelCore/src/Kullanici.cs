@@ -28,7 +28,7 @@ public class Kullanici
     public bool SifreDogru(string sifre)
     {
         var p = Sifre.Split('$');
-        return p.Length == 3 && p[0] + "$" == OzetOnEk
+        return Sifre.StartsWith(OzetOnEk) && p.Length == 3
             && CryptographicOperations.FixedTimeEquals(Turet(sifre, Convert.FromBase64String(p[1])), Convert.FromBase64String(p[2]));
     }
 
