@@ -35,8 +35,8 @@ public sealed class ApiDataStore : IDataStore
             throw new Exception("Kullanıcı adı veya şifre hatalı.");
         using var doc = JsonDocument.Parse(text);
         var token = doc.RootElement.GetProperty("token").GetString()!;
-        var user2 = JsonSerializer.Deserialize<Kullanici>(doc.RootElement.GetProperty("user").GetRawText(), Opt)!;
-        return (token, user2);
+        var kullanici = JsonSerializer.Deserialize<Kullanici>(doc.RootElement.GetProperty("user").GetRawText(), Opt)!;
+        return (token, kullanici);
     }
 
     private string Gonder(string method, object?[] args)

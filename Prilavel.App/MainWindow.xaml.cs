@@ -80,7 +80,7 @@ public partial class MainWindow : System.Windows.Window
     {
         _dolduruluyor = true;
         CAy.ItemsSource = System.Linq.Enumerable.Range(1, 12)
-            .Select(i => new q<int, string>(i, AyAdlari[i - 1])).ToList();
+            .Select(i => new Secenek<int, string>(i, AyAdlari[i - 1])).ToList();
         CAy.SelectedValue = App.Ay;
         int buYil = System.DateTime.Now.Year;
         CYil.ItemsSource = Enumerable.Range(buYil - 3, 8).ToList();

@@ -104,7 +104,7 @@ public static class Reports
     /// <summary>
     /// These marks must stay in step with the legend printed under each group table.
     /// </summary>
-    static string cs(PuantajDurum d) => d == PuantajDurum.Tam ? "X" : d == PuantajDurum.Yarim ? "/" : "";
+    static string Isaret(PuantajDurum d) => d == PuantajDurum.Tam ? "X" : d == PuantajDurum.Yarim ? "/" : "";
 
     // ---------------- PUANTAJ CETVELİ (aylık, grup grup) ----------------
 
@@ -145,7 +145,7 @@ public static class Reports
                         // A day with no record counts as Yok and prints as an empty cell.
                         var d = durum.TryGetValue((p.Id, g), out var dd) ? dd : PuantajDurum.Yok;
                         if (d == PuantajDurum.Tam) tam++; else if (d == PuantajDurum.Yarim) yar++;
-                        t.Cell().Element(GCc).AlignCenter().Text(cs(d));
+                        t.Cell().Element(GCc).AlignCenter().Text(Isaret(d));
                     }
                     t.Cell().Element(GCc).AlignCenter().Text(tam.ToString());
                     t.Cell().Element(GCc).AlignCenter().Text(yar.ToString());

@@ -80,20 +80,20 @@ public partial class HakEdisView : UserControl
         SetCols(("Dönem", "Donem", 120, false), ("Kalfa", "KalfaAd", 0, true), ("İmalat", "Imalat", 120, false),
                 ("Ek İş", "EkIs", 100, false), ("Brüt", "Brut", 120, false), ("Teminat (-)", "Teminat", 110, false),
                 ("Avans (-)", "Avans", 100, false), ("NET", "Net", 130, false));
-        // Agrega captures rows and both totals, so they must be declared before any Agrega call.
+        // DonemEkle captures rows and both totals, so they must be declared before any DonemEkle call.
         var rows = new List<Row>(); decimal toplamNet = 0, toplamTeminat = 0;
         if (RbIcmal.IsChecked == true)
         {
             AltBaslik.Text = App.AktifSantiyeAd + " · Tüm Dönemler";
             ToplamBaslik.Text = "Genel Toplam Net: ";
             foreach (var (yil, ay) in App.Data.GetDonemler(App.AktifSantiyeId))
-                Agrega($"{AyAd[ay]} {yil}", App.Data.HakedisHesapla(App.AktifSantiyeId, yil, ay));
+                DonemEkle($"{AyAd[ay]} {yil}", App.Data.HakedisHesapla(App.AktifSantiyeId, yil, ay));
         }
         else
         {
             AltBaslik.Text = $"{App.AktifSantiyeAd} · {App.Ay:00}/{App.Yil}";
             ToplamBaslik.Text = "Toplam Net: ";
-            Agrega($"{AyAd[App.Ay]} {App.Yil}", App.Data.HakedisHesapla(App.AktifSantiyeId, App.Yil, App.Ay));
+            DonemEkle($"{AyAd[App.Ay]} {App.Yil}", App.Data.HakedisHesapla(App.AktifSantiyeId, App.Yil, App.Ay));
         }
         // List<T> raises no change notifications, so ItemsSource is assigned only after every row
         // is added.
@@ -101,7 +101,7 @@ public partial class HakEdisView : UserControl
         ToplamNet.Text = Num.Para(toplamNet);
         ToplamTeminat.Text = Num.Para(toplamTeminat);
 
-        void Agrega(string donem, IReadOnlyList<HakedisOzet> ozet)
+        void DonemEkle(string donem, IReadOnlyList<HakedisOzet> ozet)
         {
             foreach (var r in ozet)
             {

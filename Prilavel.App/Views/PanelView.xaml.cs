@@ -45,9 +45,9 @@ public partial class PanelView : UserControl
         decimal oran = butce > 0 ? gerceklesen / butce * 100m : 0m;
         KIlerleme.Text = $"%{oran:0}";
 
-        var fw = App.Data.HakedisHesapla(sid, yil, ay);
-        decimal net = fw.Sum(h => h.Net);
-        decimal teminat = fw.Sum(h => h.Teminat);
+        var hakedisler = App.Data.HakedisHesapla(sid, yil, ay);
+        decimal net = hakedisler.Sum(h => h.Net);
+        decimal teminat = hakedisler.Sum(h => h.Teminat);
         KKalfa.Text = Num.Para(net);
         KTeminat.Text = Num.Para(teminat);
 
