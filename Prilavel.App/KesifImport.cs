@@ -37,7 +37,7 @@ public static class KesifImport
         DataTable? t = null;
         foreach (DataTable tab in ds.Tables)
             if (Icerir(tab.TableName, "KEŞ") || Icerir(tab.TableName, "KES") || Icerir(tab.TableName, "METRAJ")) { t = tab; break; }
-        t ??= ds.Tables.Count > 0 ? ds.Tables[0] : null!;
+        t ??= ds.Tables.Count > 0 ? ds.Tables[0] : null;
         if (t is null) return 0;
 
         // Sütunları içeriklerinden bul (sabit harf yerine — her dosyada farklı olabiliyor)

@@ -246,10 +246,10 @@ public static class Reports
             });
             col.Item().PaddingTop(16).Text(txt =>
             {
-                txt.Span(kalfaAd ?? "").SemiBold(); txt.Span(" kalfaya, ");
+                txt.Span(kalfaAd).SemiBold(); txt.Span(" kalfaya, ");
                 txt.Span("\"" + (string.IsNullOrWhiteSpace(aciklama) ? "ek iş" : aciklama) + "\"").SemiBold();
                 txt.Span(" işi için "); txt.Span(Num.Say(yevmiye) + " yevmiye").SemiBold();
-                txt.Span(" karşılığında toplam "); txt.Span(Num.Para(tutar) ?? "").SemiBold().FontColor("#1B194B");
+                txt.Span(" karşılığında toplam "); txt.Span(Num.Para(tutar)).SemiBold().FontColor("#1B194B");
                 txt.Span(" ödenmesi uygundur.");
             });
             // This lays out three equal signature blocks with 30pt spacers between them.
@@ -303,13 +303,13 @@ public static class Reports
                 foreach (var grp in personeller.Where(p => p.KalfaId != null).GroupBy(p =>
                 {
                     kalfalar.TryGetValue(p.KalfaId!.Value, out var k);
-                    if (!string.IsNullOrWhiteSpace(k?.Brans)) return k!.Brans!;
+                    if (!string.IsNullOrWhiteSpace(k?.Brans)) return k!.Brans;
                     return k?.Ad ?? "?";
                 }).OrderBy(g => g.Key))
                     tablo(grp.Key.ToUpper(tr), grp.ToList(), ref tC, ref tI, t);
 
                 // Doğrudan personel — kategorisine göre gruplanır.
-                foreach (var grp in personeller.Where(p => p.KalfaId == null).GroupBy(p => string.IsNullOrWhiteSpace(p.Kategori) ? "PRILAVEL ŞANTİYE" : p.Kategori!).OrderBy(g => g.Key))
+                foreach (var grp in personeller.Where(p => p.KalfaId == null).GroupBy(p => string.IsNullOrWhiteSpace(p.Kategori) ? "PRILAVEL ŞANTİYE" : p.Kategori).OrderBy(g => g.Key))
                     tablo(grp.Key, grp.ToList(), ref tC, ref tI, t);
 
                 t.Cell().Element(c => c.Background("#1B194B").Padding(5)).Text("TOPLAM").FontColor("#FFFFFF").SemiBold();

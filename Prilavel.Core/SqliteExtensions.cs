@@ -4,7 +4,7 @@ namespace Prilavel.Core;
 
 /// <summary>
 /// Küçük SQLite yardımcıları. Tüm sorgular parametreli olmak zorunda —
-/// SQL STRING BİRLEŞTİRME YASAK (guardrail).
+/// SQL STRING BİRLEŞTİRME YASAK.
 /// </summary>
 internal static class SqliteExtensions
 {

@@ -26,8 +26,7 @@ public partial class AvansView : UserControl
     /// </summary>
     private void Load()
     {
-        var list = App.Data.GetAvanslar(App.AktifSantiyeId, App.Yil, App.Ay);
-        Grid.ItemsSource = list.Select(a => new Row
+        Grid.ItemsSource = App.Data.GetAvanslar(App.AktifSantiyeId, App.Yil, App.Ay).Select(a => new Row
         {
             Id = a.Id,
             TarihMetin = a.Tarih.ToString("dd.MM.yyyy"),

@@ -14,7 +14,7 @@ public partial class IsKalemleriView : UserControl
     public IsKalemleriView() { InitializeComponent(); Load(); }
 
     public class Row {
-        public Prilavel.Core.IsKalemi K { get; set; } = null!;
+        public IsKalemi K { get; set; } = null!;
         public string PozNo => K.PozNo;
         public string Ad => K.Ad;
         public string Birim => K.Birim;

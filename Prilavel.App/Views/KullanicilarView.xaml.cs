@@ -46,14 +46,14 @@ public partial class KullanicilarView : UserControl
 
     private void PresetUygula()
     {
-        int idx = CRol.SelectedIndex;
+        var rol = (Rol)CRol.SelectedIndex;
         foreach (var ad in Ekranlar)
         {
-            bool secili = idx switch
+            bool secili = rol switch
             {
-                1 => ad != "Kullanıcılar",                 // Yönetim: Kullanıcılar hariç hepsi
-                2 => true,                                  // Admin: hepsi
-                3 => ad != "Kullanıcılar",                 // Merkez Ofis: Kullanıcılar hariç hepsi (para dahil)
+                Rol.Yonetim => ad != "Kullanıcılar",        // Kullanıcılar hariç hepsi
+                Rol.Admin => true,                          // hepsi
+                Rol.MerkezOfis => ad != "Kullanıcılar",     // Kullanıcılar hariç hepsi (para dahil)
                 _ => !ParaEkranlari.Contains(ad) && ad != "Kullanıcılar", // Teknik Ofis
             };
             _cb[ad].IsChecked = secili;

@@ -19,14 +19,13 @@ public partial class NotlarView : UserControl
 
     private void Load()
     {
-        var rows = App.Data.GetNotlar(App.AktifSantiyeId).Select(n => new Row
+        Grid.ItemsSource = App.Data.GetNotlar(App.AktifSantiyeId).Select(n => new Row
         {
             Id = n.Id,
             TarihMetin = n.Tarih.ToString("dd.MM.yyyy"),
             Metin = n.Metin,
             Giren = n.GirenMetin,
         }).ToList();
-        Grid.ItemsSource = rows;
     }
 
     private void Ekle_Click(object sender, RoutedEventArgs e)

@@ -59,7 +59,7 @@ public partial class PersonelView : UserControl
         // With no filter selected, all crews are shown.
         int f = CFiltre.SelectedValue is int i ? i : 0;
         string ara = (TAra.Text ?? "").Trim();
-        var rows = App.Data.GetPersoneller(App.AktifSantiyeId)
+        Grid.ItemsSource = App.Data.GetPersoneller(App.AktifSantiyeId)
             .Where(p =>
             {
                 bool ekipOk = f == 0 ? true
@@ -75,7 +75,6 @@ public partial class PersonelView : UserControl
                 EkipAd = p.KalfaId != null && _kalfaAd.TryGetValue(p.KalfaId.Value, out var kn) ? kn : "PRILAVEL (Kadro)"
             })
             .ToList();
-        Grid.ItemsSource = rows;
     }
 
     private void Grid_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -131,7 +131,7 @@ public partial class PuantajView : UserControl
 
     private UIElement GrupBasligi(string ad)
     {
-        var b = new Border
+        return new Border
         {
             Background = (Brush)Application.Current.Resources["Bg"],
             Margin = new Thickness(0, 8, 0, 2),
@@ -143,7 +143,6 @@ public partial class PuantajView : UserControl
                 Foreground = (Brush)Application.Current.Resources["Navy"],
             },
         };
-        return b;
     }
 
     private UIElement PersonelSatiri(Personel p)

@@ -31,7 +31,7 @@ public partial class XGeliriView : UserControl
     public XGeliriView()
     {
         InitializeComponent();
-        AltBaslik.Text = App.AktifSantiyeAd ?? "";
+        AltBaslik.Text = App.AktifSantiyeAd;
 
         CAy.ItemsSource = Enumerable.Range(1, 12)
             .Select(i => new { Num = i, Ad = AyAd[i] }).ToList();
